@@ -24,7 +24,7 @@ namespace CatChecker.PluginDirectory
 
         private DataGridView dgvADGroups = new DataGridView();
         private TextBox txtADPfad = new TextBox();
-        private TextBox txtHostnameKonsistenz = new TextBox();
+        private TextBox txtADNameDefinition = new TextBox();
         private TextBox txtPwLastSet = new TextBox();
         private TextBox txtCheckedHostname = new TextBox();
         private TextBox txtStandortKonsistenz = new TextBox();
@@ -34,6 +34,7 @@ namespace CatChecker.PluginDirectory
 
         private StateViewer stvADGroups = new StateViewer();
         private StateViewer stvADPfad = new StateViewer();
+        private StateViewer stvADNameDefinition = new StateViewer();
         private StateViewer stvHostnameKonsistenz = new StateViewer();
         private StateViewer stvPwLastSet = new StateViewer();
         private StateViewer stvStandortKonsistenz = new StateViewer();
@@ -57,9 +58,9 @@ namespace CatChecker.PluginDirectory
 
             addRow("AD-Gruppen", dgvADGroups, 150, stvADGroups);
             addRow("AD-Pfad", txtADPfad, 20, stvADPfad);
-            addRow("Hostname-Konsistenz", txtHostnameKonsistenz, 20, stvHostnameKonsistenz);
+            addRow("Namensdefinition", txtADNameDefinition, 20, stvADNameDefinition);
             addRow("Passwort gesetzt", txtPwLastSet, 20, stvPwLastSet);
-            addRow("Geprüfter Hostname", txtCheckedHostname, 20, null);
+            addRow("Geprüfter Hostname", txtCheckedHostname, 20, stvHostnameKonsistenz);
             addRow("Standort", txtStandortKonsistenz, 20, stvStandortKonsistenz);
             addRow("Clienttyp", txtClienttypKonsistenz, 20, stvClienttypKonsistenz);
             addRow("Host-ID", txtHostIDKonsistenz, 20, stvHostIDKonsistenz);
@@ -90,7 +91,7 @@ namespace CatChecker.PluginDirectory
 
         public DataGridView getDgvADGroups() { return dgvADGroups; }
         public TextBox getTxtADPfad() { return txtADPfad; }
-        public TextBox getTxtHostnameKonsistenz() { return txtHostnameKonsistenz; }
+        public TextBox getTxtADNameDefinition() { return txtADNameDefinition; }
         public TextBox getTxtPwLastSet() { return txtPwLastSet; }
         public TextBox getTxtCheckedHostname() { return txtCheckedHostname; }
         public TextBox getTxtStandortKonsistenz() { return txtStandortKonsistenz; }
@@ -100,6 +101,7 @@ namespace CatChecker.PluginDirectory
 
         public StateViewer getStvADGroups() { return stvADGroups; }
         public StateViewer getStvADPfad() { return stvADPfad; }
+        public StateViewer getStvADNameDefinition() { return stvADNameDefinition; }
         public StateViewer getStvHostnameKonsistenz() { return stvHostnameKonsistenz; }
         public StateViewer getStvPwLastSet() { return stvPwLastSet; }
         public StateViewer getStvStandortKonsistenz() { return stvStandortKonsistenz; }

@@ -70,8 +70,7 @@ namespace CatChecker.PluginDirectory
 
         /// <summary>
         /// Merges a new test state into the plugin state. From grau or gruen, any incoming state
-        /// replaces the current one. From rot, only gelb is taken over. From gelb, nothing changes.
-        /// Results therefore arriving in a different order can leave a different overall state.
+        /// replaces the current one. From gelb, only rot is taken over. From rot, nothing changes.
         /// </summary>
         private void updatePluginState(state state)
         {
@@ -85,10 +84,10 @@ namespace CatChecker.PluginDirectory
             {
                 m_state = state;
             }
-            // status = rot
-            else if (m_state == state.rot && (state == state.gelb))
+            // status = gelb
+            else if (m_state == state.gelb && (state == state.rot))
             {
-                m_state = state.gelb;
+                m_state = state.rot;
             }
         }
 
@@ -223,10 +222,13 @@ namespace CatChecker.PluginDirectory
                     m_ctrl.Invoke(new ADStatusControl.UpdateDataGridViewHandler(m_ctrl.UpdateDataGridView), new object[] { m_ctrl.getDgvADGroups(), dataTable });
                     // The width is only set when the grid has exactly two columns, so other table
                     // layouts keep their default widths.
-                    if (m_ctrl.getDgvADGroups().Columns.Count == 2)
+                    m_ctrl.Invoke((MethodInvoker)delegate
                     {
-                        m_ctrl.getDgvADGroups().Columns[1].Width = 60;
-                    }
+                        if (m_ctrl.getDgvADGroups().Columns.Count == 2)
+                        {
+                            m_ctrl.getDgvADGroups().Columns[1].Width = 60;
+                        }
+                    });
                 }
             }
             catch (InvalidOperationException)
@@ -286,8 +288,8 @@ namespace CatChecker.PluginDirectory
 
                 updatePluginState(testResult.state);
 
-                m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtHostnameKonsistenz(), testResult.message });
-                m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvHostnameKonsistenz(), testResult.state });
+                m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtADNameDefinition(), testResult.message });
+                m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvADNameDefinition(), testResult.state });
             }
             catch (InvalidOperationException)
             {

@@ -139,13 +139,16 @@ namespace CatChecker.PluginDirectory.Tests
         public void MessageResultFillsItsRow(int testId)
         {
             ADStatusControl ctrl = openAll();
+            deliver(34, state.gruen, "PC0815", details());
 
             deliver(testId, state.gelb, "message " + testId, null);
 
-            TextBox text = testId == 19 ? ctrl.getTxtADPfad() : testId == 21 ? ctrl.getTxtHostnameKonsistenz() : ctrl.getTxtPwLastSet();
-            StateViewer viewer = testId == 19 ? ctrl.getStvADPfad() : testId == 21 ? ctrl.getStvHostnameKonsistenz() : ctrl.getStvPwLastSet();
+            TextBox text = testId == 19 ? ctrl.getTxtADPfad() : testId == 21 ? ctrl.getTxtADNameDefinition() : ctrl.getTxtPwLastSet();
+            StateViewer viewer = testId == 19 ? ctrl.getStvADPfad() : testId == 21 ? ctrl.getStvADNameDefinition() : ctrl.getStvPwLastSet();
             Assert.Equal("message " + testId, text.Text);
             Assert.Equal(state.gelb, viewer.state);
+            Assert.Equal("PC0815", ctrl.getTxtCheckedHostname().Text);
+            Assert.Equal(state.gruen, ctrl.getStvHostnameKonsistenz().state);
         }
 
         [Fact]
@@ -168,8 +171,8 @@ namespace CatChecker.PluginDirectory.Tests
             Assert.Equal("H-17", ctrl.getTxtHostIDKonsistenz().Text);
             Assert.Equal(state.rot, ctrl.getStvHostIDKonsistenz().state);
             Assert.Equal(new[] { "H-17", "H-18" }, ctrl.getLstHostIDKonsistenz().Items.Cast<string>());
-            // gruen, then rot, then gelb taken over from rot, then rot ignored from gelb
-            Assert.Equal(state.gelb, m_plugin.state);
+            // gruen, then rot, then gelb and rot ignored from rot
+            Assert.Equal(state.rot, m_plugin.state);
         }
 
         [Fact]
@@ -202,8 +205,8 @@ namespace CatChecker.PluginDirectory.Tests
         [InlineData(state.gelb, state.gelb)]
         [InlineData(state.gruen, state.rot, state.rot)]
         [InlineData(state.rot, state.gruen, state.rot)]
-        [InlineData(state.rot, state.gelb, state.gelb)]
-        [InlineData(state.gelb, state.rot, state.gruen, state.gelb)]
+        [InlineData(state.rot, state.gelb, state.rot)]
+        [InlineData(state.gelb, state.rot, state.gruen, state.rot)]
         public void OverallStateMergesIncomingStates(params state[] incomingThenExpected)
         {
             openAll();
