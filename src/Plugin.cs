@@ -277,7 +277,7 @@ namespace CatChecker.PluginDirectory
         /// </summary>
         public void setADNameDefinitionTestdata(TestTierConfigurationEntry testConf, TestResult testResult)
         {
-            Hashtable adPfadDetails = (Hashtable)testResult.resultData;
+            Hashtable adNameDefinitionDetails = (Hashtable)testResult.resultData;
 
             // caste control to ui
             ADStatusControl m_ctrl = (ADStatusControl)control;
@@ -306,7 +306,7 @@ namespace CatChecker.PluginDirectory
         /// </summary>
         public void setUserStateTestdata(TestTierConfigurationEntry testConf, TestResult testResult)
         {
-            Hashtable adPfadDetails = (Hashtable)testResult.resultData;
+            Hashtable userStateDetails = (Hashtable)testResult.resultData;
 
             // caste control to ui
             ADStatusControl m_ctrl = (ADStatusControl)control;
@@ -336,7 +336,7 @@ namespace CatChecker.PluginDirectory
         /// </summary>
         public void setHostnameKonsistenzTestdata(TestTierConfigurationEntry testConf, TestResult testResult)
         {
-            Hashtable adPfadDetails = (Hashtable)testResult.resultData;
+            Hashtable hostnameKonsistenzDetails = (Hashtable)testResult.resultData;
 
             // caste control to ui
             ADStatusControl m_ctrl = (ADStatusControl)control;
@@ -358,38 +358,38 @@ namespace CatChecker.PluginDirectory
 
                     // A detail is shown only when both its value and its state key are present. A
                     // half-filled pair is skipped entirely.
-                    if (adPfadDetails.ContainsKey("standort") && adPfadDetails.ContainsKey("standort_state"))
+                    if (hostnameKonsistenzDetails.ContainsKey("standort") && hostnameKonsistenzDetails.ContainsKey("standort_state"))
                     {
-                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtStandortKonsistenz(), adPfadDetails["standort"] });
-                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvStandortKonsistenz(), adPfadDetails["standort_state"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtStandortKonsistenz(), hostnameKonsistenzDetails["standort"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvStandortKonsistenz(), hostnameKonsistenzDetails["standort_state"] });
                         // update plugin state with state determined in KonsistenzTest
-                        updatePluginState((state)adPfadDetails["standort_state"]);
+                        updatePluginState((state)hostnameKonsistenzDetails["standort_state"]);
                     }
 
                     // Same rule as for the site: value and state key must both exist.
-                    if (adPfadDetails.ContainsKey("clienttyp") && adPfadDetails.ContainsKey("clienttyp_state"))
+                    if (hostnameKonsistenzDetails.ContainsKey("clienttyp") && hostnameKonsistenzDetails.ContainsKey("clienttyp_state"))
                     {
-                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtClienttypKonsistenz(), adPfadDetails["clienttyp"] });
-                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvClienttypKonsistenz(), adPfadDetails["clienttyp_state"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtClienttypKonsistenz(), hostnameKonsistenzDetails["clienttyp"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvClienttypKonsistenz(), hostnameKonsistenzDetails["clienttyp_state"] });
                         // update plugin state with state determined in KonsistenzTest
-                        updatePluginState((state)adPfadDetails["clienttyp_state"]);
+                        updatePluginState((state)hostnameKonsistenzDetails["clienttyp_state"]);
                     }
 
                     // Host ID details follow the same pattern. The list of found IDs is only
                     // considered inside this block.
-                    if (adPfadDetails.ContainsKey("wcSearchHostID") && adPfadDetails.ContainsKey("wcSearchHostID_state"))
+                    if (hostnameKonsistenzDetails.ContainsKey("wcSearchHostID") && hostnameKonsistenzDetails.ContainsKey("wcSearchHostID_state"))
                     {
-                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtHostIDKonsistenz(), adPfadDetails["wcSearchHostID"] });
-                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvHostIDKonsistenz(), adPfadDetails["wcSearchHostID_state"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateTextHandler(m_ctrl.UpdateControl), new object[] { m_ctrl.getTxtHostIDKonsistenz(), hostnameKonsistenzDetails["wcSearchHostID"] });
+                        m_ctrl.Invoke(new ADStatusControl.UpdateStateviewHandler(m_ctrl.UpdateStateviewer), new object[] { m_ctrl.getStvHostIDKonsistenz(), hostnameKonsistenzDetails["wcSearchHostID_state"] });
                         // update plugin state with state determined in KonsistenzTest
-                        updatePluginState((state)adPfadDetails["wcSearchHostID_state"]);
+                        updatePluginState((state)hostnameKonsistenzDetails["wcSearchHostID_state"]);
 
                         // A missing or null list leaves the list box untouched, so entries from an
                         // earlier result stay visible.
-                        if (adPfadDetails.ContainsKey("wcSearchHostID_list") && adPfadDetails["wcSearchHostID_list"] != null)
+                        if (hostnameKonsistenzDetails.ContainsKey("wcSearchHostID_list") && hostnameKonsistenzDetails["wcSearchHostID_list"] != null)
                         {
                             // The list must be a List<string>. Another type throws and is logged.
-                            List<string> wcSearchHostIDList = (List<string>)adPfadDetails["wcSearchHostID_list"];
+                            List<string> wcSearchHostIDList = (List<string>)hostnameKonsistenzDetails["wcSearchHostID_list"];
                             m_ctrl.Invoke(new ADStatusControl.UpdateListBoxHandler(m_ctrl.UpdateListBox), new object[] { m_ctrl.getLstHostIDKonsistenz(), wcSearchHostIDList });
                         }
                     }
