@@ -127,7 +127,7 @@ namespace CatChecker.PluginDirectory
             control.conf = new XMLConfParser(name.ToLower(), false);
             // m_frm is cast to mainDialog here and in every registration, so the host form must be
             // of that type.
-            control.parentContainer = (Form)((mainDialog)m_frm);
+            control.parentContainer = (mainDialog)m_frm;
 
             UserControl us = (UserControl)control;
             ((mainDialog)m_frm).addTabPage(ref us, this.name, this.description);
